@@ -1,0 +1,9 @@
+namespace SIMSExtractorLibAdvance.Mappers
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class DocumentsMapper
+    {
+    }
+}

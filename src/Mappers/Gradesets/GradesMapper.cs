@@ -1,0 +1,9 @@
+namespace SIMSExtractorLibAdvance.Mappers.Gradesets
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class GradesMapper
+    {
+    }
+}

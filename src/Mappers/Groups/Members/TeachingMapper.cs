@@ -1,0 +1,9 @@
+namespace SIMSExtractorLibAdvance.Mappers.Groups.Members
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class TeachingMapper
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SIMSExtractorLibAdvance.Mappers.Groups
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class OtherMapper
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SIMSExtractorLibAdvance.Mappers.Timetables
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class InstanceMapper
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SIMSExtractorLibAdvance.Mappers.Users
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class StaffMapper
+    {
+    }
+}
