@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using FrogExtractorLibrary.Data.Users;
-using SIMSExtractorLibAdvance.SISAccess;
 
 namespace SIMSExtractorLibAdvance.Gateways.Users
 {

@@ -1,5 +1,4 @@
 using FrogExtractorLibrary.Data.Users;
-using SIMSExtractorLibAdvance.SISAccess;
 using System;
 using System.Collections.Generic;
 using System.Linq;
