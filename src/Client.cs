@@ -182,9 +182,7 @@ namespace SIMSExtractorLibAdvance
                 {
                     Dictionary<string, string> dict = new Dictionary<string, string>();
 
-                    // Starts at index 1, so the first column of each row never reaches the
-                    // dictionaries.
-                    for (int i = 1; i < dataset.Tables[0].Columns.Count; i++)
+                    for (int i = 0; i < dataset.Tables[0].Columns.Count; i++)
                     {
                         // A repeated column name throws here; the catch drops only that row and
                         // logs it.

@@ -306,9 +306,8 @@ namespace SIMSExtractorLibAdvance
             custom_setting.Description = "Install the reports when an extract is run";
             custom_setting.Name = "Install Reports";
             custom_setting.DataType = typeof(bool);
-            // Stored as text; bool.TryParse in Client does not accept "t", so this value reads as
-            // false there.
-            custom_setting.DefaultValue = "t";
+            // Stored as text, which bool.TryParse in Client reads.
+            custom_setting.DefaultValue = "true";
             customSettings.Add(custom_setting);
 
             custom_setting = new FrogExtractorLibrary.Settings.Custom("require_username");

@@ -1,6 +1,7 @@
 // Stand-in for the school system's command-line report importer (CommandReportImporter.exe):
-// accepts a report definition that is readable XML, for a user of the stand-in database.
+// stores a report definition that is readable XML in the stand-in database, for a user of it.
 using System;
+using System.IO;
 using System.Xml.Linq;
 
 namespace SIMS
@@ -10,12 +11,15 @@ namespace SIMS
         private static int Main(string[] args)
         {
             var arguments = Arguments.Parse(args);
-            if (Arguments.SignIn(arguments) == null)
+            string folder = Arguments.SignIn(arguments);
+            if (folder == null)
                 return 1;
 
+            // The system's paths are written with backslashes.
+            string definition = arguments["REPORT"].Replace('\\', Path.DirectorySeparatorChar);
             try
             {
-                XDocument.Load(arguments["REPORT"]);
+                XDocument.Load(definition).Save(Path.Combine(folder, Path.GetFileName(definition)));
             }
             catch (Exception ex)
             {

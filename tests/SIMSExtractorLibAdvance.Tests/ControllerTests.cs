@@ -17,7 +17,7 @@ namespace SIMSExtractorLibAdvance.Tests
             Assert.Equal(new[] { "Server", "Database", "Username", "Password", "Group Code", "Install Reports", "Require Username" }, settings.Select(s => s.Name));
             Assert.Equal(new[] { "group_code", "install_reports", "require_username" }, settings.Where(s => s.DataType == typeof(bool)).Select(s => s.Key));
             Assert.Equal(new[] { "password" }, settings.Where(s => s.StoreEncrypted).Select(s => s.Key));
-            Assert.Equal(new[] { null, null, null, null, null, "t", null }, settings.Select(s => s.DefaultValue));
+            Assert.Equal(new[] { null, null, null, null, null, "true", null }, settings.Select(s => s.DefaultValue));
             Assert.Equal("Adds the subject code to teaching group names", settings[4].Description);
         }
     }

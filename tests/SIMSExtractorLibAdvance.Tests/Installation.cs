@@ -25,6 +25,25 @@ namespace SIMSExtractorLibAdvance.Tests
         }
 
         /// <summary>
+        /// What the action writes to standard error, where the host's log writes.
+        /// </summary>
+        public static string Log(Action action)
+        {
+            TextWriter error = Console.Error;
+            StringWriter log = new StringWriter();
+            Console.SetError(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+            return log.ToString();
+        }
+
+        /// <summary>
         /// The plug-in's controller, as the host gets it.
         /// </summary>
         public static Controller Controller

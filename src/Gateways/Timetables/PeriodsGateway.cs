@@ -70,7 +70,7 @@ namespace SIMSExtractorLibAdvance.Gateways.Timetables
                 }
                 else
                 {
-                    throw new Exception("No Id in report. Possible cause may be missing permission in SIMS for user " + school.CustomSettings["Username"]);
+                    throw new Exception("No Id in report. Possible cause may be missing permission in SIMS for user " + school.CustomSettings["username"]);
                 }
             }
 
