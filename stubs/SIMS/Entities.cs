@@ -51,11 +51,12 @@ namespace SIMS.Entities
         }
 
         /// <summary>
-        /// A cell's text; an empty cell is a missing value and gives null.
+        /// A cell's text; an empty cell, or a column the table lacks, is a missing value and gives
+        /// null.
         /// </summary>
         internal static string Value(DataRow row, string column)
         {
-            string value = row[column] as string;
+            string value = row.Table.Columns.Contains(column) ? row[column] as string : null;
             return string.IsNullOrEmpty(value) ? null : value;
         }
 

@@ -26,6 +26,16 @@ namespace SIMSExtractorLibAdvance.Tests
         }
 
         /// <summary>
+        /// Signs the school in as the host does, through the connection test, which makes this
+        /// the database the school system's API reads.
+        /// </summary>
+        public TestDatabase SignIn()
+        {
+            Xunit.Assert.True(Installation.Controller.ConnectionTest(School));
+            return this;
+        }
+
+        /// <summary>
         /// Writes a table: its column names, tab-separated, then its rows.
         /// </summary>
         public TestDatabase Table(string name, params string[] lines)
