@@ -20,6 +20,7 @@ namespace SIMSExtractorLibAdvance
         private Controller()
         {
             sims_installation_folder = ReadSIMSIni(Environment.GetEnvironmentVariable("SystemRoot") + "\\SIMS.ini");
+            AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
         }
 
         public static Controller Instance
