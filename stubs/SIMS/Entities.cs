@@ -238,6 +238,27 @@ namespace SIMS.Entities
         public List<BehaviourStaffLink> StaffLinks { get; set; }
 
         /// <summary>
+        /// The IDs of the table's events whose EventDate falls within the dates.
+        /// </summary>
+        internal static IEnumerable<int> Dated(string table, DateTime from, DateTime to)
+        {
+            return Cache.CurrentDatabase.Rows(table)
+                .Where(row => Database.Within(Database.Date(row, "EventDate"), from, to))
+                .Select(row => Database.Number(row, "ID"));
+        }
+
+        /// <summary>
+        /// The table's event with that ID.
+        /// </summary>
+        internal static DataRow Find(string table, int id)
+        {
+            DataRow row = Cache.CurrentDatabase.Rows(table).FirstOrDefault(candidate => Database.Number(candidate, "ID") == id);
+            if (row == null)
+                throw new ArgumentException("No event " + id + " in " + table);
+            return row;
+        }
+
+        /// <summary>
         /// Fills the shared members from the event's row and from its rows in the two link tables,
         /// whose EventID column holds the event's ID.
         /// </summary>

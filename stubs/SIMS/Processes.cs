@@ -158,9 +158,7 @@ namespace SIMS.Processes
         {
             BehaviourIncidentSummarys = new BehaviourIncidentSummarys
             {
-                Value = Cache.CurrentDatabase.Rows("BehaviourIncidents")
-                    .Where(row => Database.Within(Database.Date(row, "EventDate"), from, to))
-                    .Select(row => new BehaviourIncidentSummary { ID = Database.Number(row, "ID") }).ToList()
+                Value = BehaviourEvent.Dated("BehaviourIncidents", from, to).Select(id => new BehaviourIncidentSummary { ID = id }).ToList()
             };
         }
     }
@@ -171,9 +169,7 @@ namespace SIMS.Processes
 
         public void Populate(BehaviourIncidentSummary summary)
         {
-            DataRow row = Cache.CurrentDatabase.Rows("BehaviourIncidents").FirstOrDefault(incident => Database.Number(incident, "ID") == summary.ID);
-            if (row == null)
-                throw new ArgumentException("No behaviour incident " + summary.ID);
+            DataRow row = BehaviourEvent.Find("BehaviourIncidents", summary.ID);
 
             NegativeBehaviour = new NegativeBehaviour
             {
@@ -201,9 +197,7 @@ namespace SIMS.Processes
         {
             AchievementSummarys = new AchievementSummarys
             {
-                Value = Cache.CurrentDatabase.Rows("Achievements")
-                    .Where(row => Database.Within(Database.Date(row, "EventDate"), from, to))
-                    .Select(row => new AchievementSummary { ID = Database.Number(row, "ID") }).ToList()
+                Value = BehaviourEvent.Dated("Achievements", from, to).Select(id => new AchievementSummary { ID = id }).ToList()
             };
         }
     }
@@ -214,9 +208,7 @@ namespace SIMS.Processes
 
         public void Populate(AchievementSummary summary)
         {
-            DataRow row = Cache.CurrentDatabase.Rows("Achievements").FirstOrDefault(achievement => Database.Number(achievement, "ID") == summary.ID);
-            if (row == null)
-                throw new ArgumentException("No achievement " + summary.ID);
+            DataRow row = BehaviourEvent.Find("Achievements", summary.ID);
 
             PositiveBehaviour = new PositiveBehaviour { ActivityType = Database.Value(row, "ActivityType") };
             PositiveBehaviour.Load(row, "AchievementStudentLinks", "AchievementStaffLinks");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-
 namespace SIMSExtractorLibAdvance.Gateways.Users
 {
     public class ParentsGateway:FrogExtractorLibrary.Gateways.Users.ParentsGateway
