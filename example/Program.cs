@@ -95,21 +95,7 @@ namespace SIMSExtractorExample
 
             DocumentsGateway documents = controller.Documents();
             Offers("Documents", documents.Has());
-            Extract("Documents.Categories", documents.Categories());
-            if (documents.HasByStudents())
-            {
-                List<string> categories = documents.Categories().Extract(school).Select(category => category.Id).ToList();
-                foreach (var student in controller.Users().Students().ExtractActive(school))
-                    Extract("Documents.ByStudent " + student.Id, true, () =>
-                    {
-                        var found = documents.ExtractDocumentsByStudent(school, student.Id, from ?? DateTime.Now.AddDays(-14), to ?? DateTime.Now, categories);
-                        foreach (var document in found)
-                            Console.WriteLine("  " + (documents.SaveDocumentLocally(document) ? "saved " : "could not save ") + document.LocalFilename);
-                        return found;
-                    });
-            }
-            else
-                notOffered.Add("Documents.ByStudents");
+            List<string> categories = Extract("Documents.Categories", documents.Categories()).Select(category => category.Id).ToList();
 
             Extract("ExamTimetables", controller.ExamTimetables());
 
@@ -161,12 +147,26 @@ namespace SIMSExtractorExample
             Offers("Users.Staff.Photos", staff.Photos().Has());
 
             var students = controller.Users().Students();
-            Extract("Users.Students.Active", students.HasActive(), () => students.ExtractActive(school));
+            var active = Extract("Users.Students.Active", students.HasActive(), () => students.ExtractActive(school));
             Extract("Users.Students.DualReg", students.HasDualReg(), () => students.ExtractDualReg(school));
             Extract("Users.Students.Guest", students.HasGuest(), () => students.ExtractGuest(school));
             Extract("Users.Students.Leavers", students.HasLeavers(), () => students.ExtractLeavers(school));
             Extract("Users.Students.Pre", students.HasPre(), () => students.ExtractPre(school));
             Offers("Users.Students.Photos", students.Photos().Has());
+
+            if (documents.HasByStudents())
+            {
+                foreach (var student in active)
+                    Extract("Documents.ByStudent " + student.Id, true, () =>
+                    {
+                        var found = documents.ExtractDocumentsByStudent(school, student.Id, from ?? DateTime.Now.AddDays(-14), to ?? DateTime.Now, categories);
+                        foreach (var document in found)
+                            Console.WriteLine("  " + (documents.SaveDocumentLocally(document) ? "saved " : "could not save ") + document.LocalFilename);
+                        return found;
+                    });
+            }
+            else
+                notOffered.Add("Documents.ByStudents");
 
             Console.WriteLine("Not offered: " + string.Join(", ", notOffered));
             controller.PostConfiguration(school);
@@ -174,9 +174,9 @@ namespace SIMSExtractorExample
             return failures == 0 ? 0 : 2;
         }
 
-        private static void Extract<T>(string name, ListGateway<T> gateway)
+        private static List<T> Extract<T>(string name, ListGateway<T> gateway)
         {
-            Extract(name, gateway.Has(), () => gateway.Extract(school));
+            return Extract(name, gateway.Has(), () => gateway.Extract(school));
         }
 
         /// <summary>
@@ -202,21 +202,23 @@ namespace SIMSExtractorExample
         }
 
         /// <summary>
-        /// Prints the name and then one line per record with its field values; a job that throws
-        /// is reported and the rest go on.
+        /// Prints the name and then one line per record with its field values, and gives the
+        /// records; a job that throws is reported, gives none, and the rest go on.
         /// </summary>
-        private static void Extract<T>(string name, bool has, Func<List<T>> extract)
+        private static List<T> Extract<T>(string name, bool has, Func<List<T>> extract)
         {
+            List<T> records = new List<T>();
             if (!has)
             {
                 notOffered.Add(name);
-                return;
+                return records;
             }
 
             Console.WriteLine(name + ":");
             try
             {
-                foreach (T record in extract())
+                records = extract();
+                foreach (T record in records)
                     Console.WriteLine("  " + string.Join(", ", record.GetType().GetProperties().Select(property => property.Name + "=" + Text(property.GetValue(record)))));
             }
             catch (Exception ex)
@@ -224,6 +226,7 @@ namespace SIMSExtractorExample
                 failures++;
                 Console.WriteLine("  failed: " + ex.Message);
             }
+            return records;
         }
 
         private static string Text(object value)
