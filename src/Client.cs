@@ -236,6 +236,8 @@ namespace SIMSExtractorLibAdvance
             report_installer_process.Start();
             // Reading all output waits until the importer closes its output stream.
             output = report_installer_process.StandardOutput.ReadToEnd();
+            report_installer_process.WaitForExit();
+            report_installer_process.Close();
 
             if (output.Contains("Password Error"))
                 return false;

@@ -133,7 +133,7 @@ namespace SIMSExtractorLibAdvance.Tests
 
             var incident = negative.ExtractLatest(db.School).Single(b => b.Id == "512#501");
 
-            Assert.Equal("501|10:15|Threw a pen|Detention|Resolved|3|Lesson|901|" + Day(-2) + "|3001|71|81|Disruption,Verbal", string.Join("|", string.Join(",", incident.StudentIds),
+            Assert.Equal("501|10:15|Disruption|Detention|Resolved|3|Lesson|901|" + Day(-2) + "|3001|71|81|Disruption,Verbal", string.Join("|", string.Join(",", incident.StudentIds),
                 incident.Time, incident.Description, incident.Outcome, incident.Status, incident.Points, incident.Activity, string.Join(",", incident.TeacherIds),
                 incident.Date.ToString("yyyy-MM-dd"), incident.TimetableInstanceId, incident.GroupId, incident.SubjectId, string.Join(",", incident.BehaviourTypes)));
             Assert.Equal("Science 1", incident.Location);
@@ -149,7 +149,7 @@ namespace SIMSExtractorLibAdvance.Tests
             var achievements = positive.ExtractLatest(db.School).ToDictionary(b => b.Id);
 
             var achievement = achievements["300#501"];
-            Assert.Equal("501|Effort|Homework|Top marks|Certificate|" + Day(-1) + "|901|71|81|5|" + Day(-2), string.Join("|", string.Join(",", achievement.StudentIds),
+            Assert.Equal("501|Effort|Homework|Great work|Certificate|" + Day(-1) + "|901|71|81|5|" + Day(-2), string.Join("|", string.Join(",", achievement.StudentIds),
                 string.Join(",", achievement.BehaviourTypes), achievement.Activity, achievement.Description, achievement.Award, achievement.DateOfAward.ToString("yyyy-MM-dd"),
                 string.Join(",", achievement.TeacherIds), achievement.GroupId, achievement.SubjectId, achievement.Points, achievement.Date.ToString("yyyy-MM-dd")));
             Assert.Null(achievements["300#502"].Award);

@@ -31,6 +31,10 @@ namespace SIMSExtractorLibAdvance.Tests
             // are left out.
             Assert.Equal(new[] { "71|10A/Ma|901", "72|10B/En|904,905" },
                 controller.Groups().Teaching().Extract(db.School).Select(g => g.Id + "|" + g.Name + "|" + string.Join(",", g.TeacherIds)));
+
+            // A school whose settings lack group_code altogether gets plain names too.
+            db.School.CustomSettings.Remove("group_code");
+            Assert.Equal("10A/Ma", controller.Groups().Teaching().Extract(db.School).First().Name);
         }
 
         [Fact]

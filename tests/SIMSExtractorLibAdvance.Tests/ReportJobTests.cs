@@ -91,7 +91,7 @@ namespace SIMSExtractorLibAdvance.Tests
             Assert.Equal("2|11|502|4|5|C|5|Fair", string.Join("|", result.Id, result.AspectId, result.StudentId, result.GradeId, result.ResultSetId, result.Label, result.Value, result.Description));
             var parameters = XDocument.Load(Path.Combine(Installation.Folder, "Reports", "PARAMS_Assessment_Results.xml"));
             Assert.Equal(Day(-40) + "T00:00:00", parameters.Descendants("Start").First().Value);
-            Assert.Equal(Day(-20) + "T00:00:00", parameters.Descendants("End").First().Value);
+            Assert.Equal(Day(-20) + "T23:59:59", parameters.Descendants("End").First().Value);
         }
 
         [Fact]

@@ -150,6 +150,10 @@ namespace SIMSExtractorLibAdvance.Tests
 
             Assert.Equal(new[] { "Male|p@x|h@x|0114|0113", "Female|w@x|p@x|07700|0114", "Unknown|w@x|h@x|07700|0113" },
                 parents.Select(p => string.Join("|", p.Gender, p.WorkEmail, p.HomeEmail, p.HomeMobile, p.HomeTel)));
+
+            // A report without the primary email and telephone columns leaves those gaps empty.
+            db.Table("FROG_Users_Parents", "Id\tGender\tWorkEmail\tMobileNumber", "304\tm\t\t");
+            Assert.Equal("304||", string.Join("|", controller.Users().Parents().ExtractParents(db.School).Select(p => p.Id + "|" + p.WorkEmail + "|" + p.HomeMobile)));
         }
 
         [Fact]

@@ -53,10 +53,9 @@ namespace SIMSExtractorLibAdvance.Gateways.Assessment
             XDocument xdoc = XDocument.Load(this.controller.InstallationPath() 
                 + "\\Reports\\PARAMS_Assessment_Results.xml");
 
-            // Dates are written as midnight, so results later on the "to" day may be excluded by
-            // the report, e.g. to = 2nd gives End 2nd T00:00:00.
+            // The report's range covers whole days, e.g. to = 2nd gives End 2nd T23:59:59.
             xdoc.Descendants("Start").First().SetValue(from.ToString("yyyy-MM-dd")+"T00:00:00");
-            xdoc.Descendants("End").First().SetValue(to.ToString("yyyy-MM-dd")+"T00:00:00");
+            xdoc.Descendants("End").First().SetValue(to.ToString("yyyy-MM-dd")+"T23:59:59");
 
             xdoc.Save(this.controller.InstallationPath() 
                 + "\\Reports\\PARAMS_Assessment_Results.xml");
@@ -102,8 +101,8 @@ namespace SIMSExtractorLibAdvance.Gateways.Assessment
 
         protected override List<Result> _ExtractLatest(School school)
         {
-            // The latest window is the last 14 days up to the current moment.
-            return _ExtractByDates(school, DateTime.Now.AddDays(-14), DateTime.Now);
+            // The latest window is the last 14 days, from midnight, up to the current moment.
+            return _ExtractByDates(school, DateTime.Today.AddDays(-14), DateTime.Now);
         }        
     }
 }

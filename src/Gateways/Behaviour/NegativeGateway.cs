@@ -177,7 +177,7 @@ namespace SIMSExtractorLibAdvance.Gateways.Behaviour
 
                         if (behaviourdetail.NegativeBehaviour.Description != null)
                         {
-                            behaviour.Description = behaviourdetail.NegativeBehaviour.Comments;
+                            behaviour.Description = behaviourdetail.NegativeBehaviour.Description;
                         }
 
                         if (student_link.OutcomeAttribute.Value != null)

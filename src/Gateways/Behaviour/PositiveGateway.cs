@@ -153,7 +153,7 @@ namespace SIMSExtractorLibAdvance.Gateways.Behaviour
 
                     if (achievementdetail.PositiveBehaviour.Description != null)
                     {
-                        behaviour.Description = achievementdetail.PositiveBehaviour.Comments;
+                        behaviour.Description = achievementdetail.PositiveBehaviour.Description;
                     }
 
                     // The award and its date are set only when the student has an outcome.

@@ -57,9 +57,11 @@ namespace SIMSExtractorLibAdvance.Gateways.Groups
                         group.Name = record["GroupName"];
 
                         bool includeCode = false;
-                        // A missing group_code key makes the indexer throw. A value that does not
-                        // parse leaves includeCode false, so the name stays plain.
-                        bool.TryParse(school.CustomSettings["group_code"], out includeCode);
+                        // A missing group_code key, or a value that does not parse, leaves
+                        // includeCode false, so the name stays plain.
+                        string groupCode;
+                        school.CustomSettings.TryGetValue("group_code", out groupCode);
+                        bool.TryParse(groupCode, out includeCode);
                         if (includeCode && record.ContainsKey("SubjectCode"))
                         {
                             // With the setting on, group "10A/Ma" and subject "MA" give the name

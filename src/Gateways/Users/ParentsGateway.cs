@@ -146,14 +146,13 @@ namespace SIMSExtractorLibAdvance.Gateways.Users
                     {
                         curr_parent.HomeEmail = parent["HomeEmail"];
                     }
-                    // PrimaryEmail fills only one gap: the work email if that is empty, otherwise
-                    // the home email. If both are empty, only WorkEmail is filled. PrimaryEmail
-                    // must be present in the row whenever this branch is reached.
-                    if (string.IsNullOrEmpty(curr_parent.WorkEmail))
+                    // PrimaryEmail, when the row has it, fills only one gap: the work email if that
+                    // is empty, otherwise the home email. If both are empty, only WorkEmail is filled.
+                    if (string.IsNullOrEmpty(curr_parent.WorkEmail) && parent.ContainsKey("PrimaryEmail"))
                     {
                         curr_parent.WorkEmail = parent["PrimaryEmail"];
                     }
-                    else if (string.IsNullOrEmpty(curr_parent.HomeEmail))
+                    else if (string.IsNullOrEmpty(curr_parent.HomeEmail) && parent.ContainsKey("PrimaryEmail"))
                     {
                         curr_parent.HomeEmail = parent["PrimaryEmail"];
                     }
@@ -166,9 +165,8 @@ namespace SIMSExtractorLibAdvance.Gateways.Users
                     {
                         curr_parent.HomeTel = parent["MainHomeTelephone"];
                     }
-                    // Same pattern as email, with the mobile first. The first branch reads
-                    // PrimaryTelephone without checking for it, while the second branch checks.
-                    if (string.IsNullOrEmpty(curr_parent.HomeMobile))
+                    // Same pattern as email, with the mobile first.
+                    if (string.IsNullOrEmpty(curr_parent.HomeMobile) && parent.ContainsKey("PrimaryTelephone"))
                     {
                         curr_parent.HomeMobile = parent["PrimaryTelephone"];
                     }
