@@ -230,7 +230,6 @@ namespace SIMS.Entities
         public int ID { get; set; }
         public DateTime EventDate { get; set; }
         public string Description { get; set; }
-        public string Comments { get; set; }
         public string BehaviourType { get; set; }
         public Person RecordedBy { get; set; }
         public ClassGroup ClassGroup { get; set; }
@@ -267,7 +266,6 @@ namespace SIMS.Entities
             ID = Database.Number(row, "ID");
             EventDate = Database.Date(row, "EventDate");
             Description = Database.Value(row, "Description");
-            Comments = Database.Value(row, "Comments");
             BehaviourType = Database.Value(row, "BehaviourType");
             RecordedBy = Person.Of(row, "RecordedByID");
             if (Database.Value(row, "ClassGroupID") != null)

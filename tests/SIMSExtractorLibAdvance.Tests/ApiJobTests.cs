@@ -16,8 +16,8 @@ namespace SIMSExtractorLibAdvance.Tests
         private static readonly Controller controller = Installation.Controller;
 
         private const string CodeColumns = "ID\tCode\tDescription\tStatisticalDescription\tActive";
-        private const string IncidentColumns = "ID\tEventDate\tEventTime\tLocation\tDescription\tComments\tStatus\tActivityType\tEventInstanceID\tClassGroupID\tBehaviourType\tBullyingMode\tRecordedByID";
-        private const string AchievementColumns = "ID\tEventDate\tDescription\tComments\tActivityType\tBehaviourType\tClassGroupID\tRecordedByID";
+        private const string IncidentColumns = "ID\tEventDate\tEventTime\tLocation\tDescription\tStatus\tActivityType\tEventInstanceID\tClassGroupID\tBehaviourType\tBullyingMode\tRecordedByID";
+        private const string AchievementColumns = "ID\tEventDate\tDescription\tActivityType\tBehaviourType\tClassGroupID\tRecordedByID";
         private const string StudentLinkColumns = "EventID\tStudentID\tRole\tOutcome\tOutcomeDate\tPoints\tActionedByID";
         private const string DocumentColumns = "ID\tPersonID\tDocumentTypeID\tStatus\tAttachmentName\tLocalFilename\tLastModificationDate\tSummary";
 
@@ -106,19 +106,19 @@ namespace SIMSExtractorLibAdvance.Tests
             return new TestDatabase()
                 .Table("FROG_Groups_Teaching_Subjects", "Id\tSubjectId", "71\t81")
                 .Table("BehaviourIncidents", IncidentColumns,
-                    "512\t" + Day(-2) + "\t10:15\tScience 1\tDisruption\tThrew a pen\tResolved\tLesson\t3001\t71\tDisruption\tVerbal\t903",
-                    "513\t" + Day(-3) + "\t\t\t\t\t\t\t\t72\t\t\t903",
-                    "514\t" + Day(-4) + "\t\t\t\t\t\t\t\t\t\t\t903",
-                    "511\t" + Day(-30) + "\t\t\t\t\t\t\t\t\t\t\t903")
+                    "512\t" + Day(-2) + "\t10:15\tScience 1\tDisruption\tResolved\tLesson\t3001\t71\tDisruption\tVerbal\t903",
+                    "513\t" + Day(-3) + "\t\t\t\t\t\t\t72\t\t\t903",
+                    "514\t" + Day(-4) + "\t\t\t\t\t\t\t\t\t\t903",
+                    "511\t" + Day(-30) + "\t\t\t\t\t\t\t\t\t\t903")
                 .Table("BehaviourStudentLinks", StudentLinkColumns,
                     "512\t501\tPerpetrator\tDetention\t\t3\t902", "512\t502\tTarget\t\t\t0\t", "512\t503\tWitness\t\t\t0\t", "512\t504\tBystander\t\t\t0\t",
                     "513\t501\t\t\t\t1\t902", "514\t501\t\t\t\t1\t0", "511\t501\t\t\t\t1\t")
                 .Table("BehaviourStaffLinks", "EventID\tPersonID", "512\t901", "512\t0")
                 .Table("Achievements", AchievementColumns,
-                    "300\t" + Day(-2) + "\tGreat work\tTop marks\tHomework\tEffort\t71\t903",
-                    "301\t" + Day(-3) + "\t\t\t\t\t72\t903",
-                    "302\t" + Day(-4) + "\t\t\t\t\t\t903",
-                    "299\t" + Day(-30) + "\t\t\t\t\t\t903")
+                    "300\t" + Day(-2) + "\tGreat work\tHomework\tEffort\t71\t903",
+                    "301\t" + Day(-3) + "\t\t\t\t72\t903",
+                    "302\t" + Day(-4) + "\t\t\t\t\t903",
+                    "299\t" + Day(-30) + "\t\t\t\t\t903")
                 .Table("AchievementStudentLinks", StudentLinkColumns,
                     "300\t501\t\tCertificate\t" + Day(-1) + "\t5\t902", "300\t502\t\t\t\t2\t", "301\t501\t\t\t\t1\t902", "302\t501\t\t\t\t1\t0", "299\t501\t\t\t\t1\t")
                 .Table("AchievementStaffLinks", "EventID\tPersonID", "300\t901", "300\t0")
