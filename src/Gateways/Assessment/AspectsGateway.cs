@@ -91,7 +91,7 @@ namespace SIMSExtractorLibAdvance.Gateways.Assessment
                         record.AspectType = AspecType.Aspect_MARK_INTEGER;
                         break;
                     case ("marks-double"):
-                        record.AspectType = AspecType.Aspect_MARK_DOUBLE; ;
+                        record.AspectType = AspecType.Aspect_MARK_DOUBLE;
                         break;
                     default:
                         record.AspectType = AspecType.Aspect_UNKNOWN;

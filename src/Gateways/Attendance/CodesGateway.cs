@@ -97,7 +97,7 @@ namespace SIMSExtractorLibAdvance.Gateways.Attendance
                     code.Mark = sc.Code;
                     code.Description = sc.Description;
                     code.StatisticalCodeMeaning = ParseStatisticalMeaning(sc.StatisticalDescription);
-                    code.IsLesson = true; ;
+                    code.IsLesson = true;
 
                     // sometimes duplicates are passed through.
                     if (!codes.ContainsKey(code.Id))

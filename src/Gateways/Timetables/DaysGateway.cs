@@ -59,10 +59,10 @@ namespace SIMSExtractorLibAdvance.Gateways.Timetables
                         // give "3#Monday"; PeriodsGateway builds DayId the same way, so the two
                         // formats must stay in step.
                         day.Id = record["ModelId"] + "#" + record["Name"];
-                        day.Name = record["Name"].ToString();
+                        day.Name = record["Name"];
                         // Id has to be an integer string or int.Parse throws and ends the whole
                         // extract.
-                        day.Order = int.Parse(record["Id"].ToString());
+                        day.Order = int.Parse(record["Id"]);
                         day.ModelId = record["ModelId"];
                     }
                     else

@@ -50,17 +50,17 @@ namespace SIMSExtractorLibAdvance.Gateways.Timetables
                 if (record.ContainsKey("Id"))
                 {
                     period = new Period();
-                    DateTime startDate = controller.ParseDate(record["StartDate"].ToString());
-                    DateTime endDate = controller.ParseDate(record["EndDate"].ToString());
+                    DateTime startDate = controller.ParseDate(record["StartDate"]);
+                    DateTime endDate = controller.ParseDate(record["EndDate"]);
                     //Only concerned with periods in within the acedemic year
                     if ((DateTime.Now >= startDate && DateTime.Now <= endDate) || endDate == DateTime.MinValue)
                     {
-                        period.Id = record["Id"].ToString();
-                        period.Name = record["Name"].ToString();
+                        period.Id = record["Id"];
+                        period.Name = record["Name"];
                         period.Order = int.Parse(record["Id"]);
                         // The format must match the Day id built in DaysGateway, e.g. "3#Monday",
                         // or periods will not link to their day.
-                        period.DayId = record["ModelId"].ToString() + "#" + record["DayName"].ToString(); // Not DayNumber as that may change
+                        period.DayId = record["ModelId"] + "#" + record["DayName"]; // Not DayNumber as that may change
 
                         if (!periods.ContainsKey(period.Id))
                         {

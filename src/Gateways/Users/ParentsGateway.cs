@@ -93,20 +93,19 @@ namespace SIMSExtractorLibAdvance.Gateways.Users
                 // Rows with no "Id" column are dropped silently, with no log entry.
                 if( parent.ContainsKey("Id"))
                 {
-                    curr_parent.Id = parent["Id"].ToString();
+                    curr_parent.Id = parent["Id"];
                     curr_parent.Status = status;
                     if (parent.ContainsKey("Title"))
                     {
                         curr_parent.Title = parent["Title"];
                     }
-                    string temp;
                     if (parent.ContainsKey("Forename"))
                     {
-                        curr_parent.LegalForename = curr_parent.ChosenForename = temp = parent["Forename"];
+                        curr_parent.LegalForename = curr_parent.ChosenForename = parent["Forename"];
                     }
                     if (parent.ContainsKey("Surname"))
                     {
-                        curr_parent.LegalSurname = curr_parent.ChosenSurname = temp = parent["Surname"];
+                        curr_parent.LegalSurname = curr_parent.ChosenSurname = parent["Surname"];
                     }
                     if (parent.ContainsKey("Username"))
                     {
