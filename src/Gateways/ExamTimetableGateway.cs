@@ -3,7 +3,6 @@ using FrogExtractorLibrary.Gateways;
 using SIMSExtractorLibAdvance;
 using System.Collections.Generic;
 using ThirdPartyCommands;
-using System.Xml;
 using SIMS.Processes;
 using FrogExtractorLibrary.Settings;
 
@@ -44,21 +43,19 @@ namespace SIMSExtractorLibAdvance.Gateways
         {
             List<ExamTimetable> results = new List<ExamTimetable>();
 
-            TPExamsRead Exams = new TPExamsRead();
+            TPExamsRead exams_read = new TPExamsRead();
 
-            List<TPExamSeasonDetails> exams = Exams.GetXmlExamSeasons();
+            List<TPExamSeasonDetails> exams = exams_read.GetXmlExamSeasons();
 
-            XmlDocument doc = new XmlDocument();
-            string _xml1 = "<root><group group_id=\"9135\" /></root>";
+            string group_xml = "<root><group group_id=\"9135\" /></root>";
 
-            ExamsBrowseCandidateTimetabledComponentsCommand find_comps = new ExamsBrowseCandidateTimetabledComponentsCommand("SIMS\\MSSQLE", "GASIMS", false, "exampleuser", "<password>", 30);
-            find_comps.ExecuteCommand(51, 'G', _xml1);
+            ExamsBrowseCandidateTimetabledComponentsCommand find_group_comps = new ExamsBrowseCandidateTimetabledComponentsCommand("SIMS\\MSSQLE", "GASIMS", false, "exampleuser", "<password>", 30);
+            find_group_comps.ExecuteCommand(51, 'G', group_xml);
 
-            XmlDocument doc1 = new XmlDocument();
-            string _xml = "<root><candidate person_id=\"7801\" /><candidate person_id=\"7776\" /><candidate person_id=\"8018\" /><candidate person_id=\"8020\" /></root>";
+            string candidate_xml = "<root><candidate person_id=\"7801\" /><candidate person_id=\"7776\" /><candidate person_id=\"8018\" /><candidate person_id=\"8020\" /></root>";
 
-            ExamsBrowseCandidateTimetabledComponentsCommand find_comps1 = new ExamsBrowseCandidateTimetabledComponentsCommand("SIMS\\MSSQLE", "GASIMS", false, "exampleuser", "<password>", 30);
-            find_comps1.ExecuteCommand(53, 'C', _xml);
+            ExamsBrowseCandidateTimetabledComponentsCommand find_candidate_comps = new ExamsBrowseCandidateTimetabledComponentsCommand("SIMS\\MSSQLE", "GASIMS", false, "exampleuser", "<password>", 30);
+            find_candidate_comps.ExecuteCommand(53, 'C', candidate_xml);
 
             return results;
         }
