@@ -214,7 +214,6 @@ namespace SIMSExtractorLibAdvance
         public bool InstallReport(string report_name)
         {
             string output = string.Empty;
-            string install_location = Controller.Instance.InstallationPath();
 
             ProcessStartInfo report_installer = new ProcessStartInfo();
             report_installer.FileName = sims_installation_path + "/CommandReportImporter.exe";

@@ -113,24 +113,21 @@ namespace SIMSExtractorLibAdvance
             string sims_installation_folder = ReadSIMSIni(Environment.GetEnvironmentVariable("SystemRoot") + "\\SIMS.ini");
 
             // get target configuration.exe.config file
-            System.IO.FileInfo sourceFilename = new System.IO.FileInfo(InstallationPath() + "\\configuration.exe.config");
-            System.IO.FileInfo simsXMLfile = new FileInfo(InstallationPath() + "\\extractor.exe.config");
+            System.IO.FileInfo targetFilename = new System.IO.FileInfo(InstallationPath() + "\\configuration.exe.config");
 
             // work out version number of cache.dll
             FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(sims_installation_folder + @"\cache.dll");
-            using (TextWriter configWriter = new StreamWriter(sourceFilename.FullName))
+            using (TextWriter configWriter = new StreamWriter(targetFilename.FullName))
             {
                 // The revision is forced to 0 so file versions line up with assembly versions.
                 string cacheVersionNumber = myFileVersionInfo.FileMajorPart + "." + myFileVersionInfo.FileMinorPart + "." + myFileVersionInfo.FileBuildPart + ".0";
 
                 string current_version = "";
-                string full_version;
                 foreach (AssemblyName assembly in Assembly.GetExecutingAssembly().GetReferencedAssemblies())
                 {
                     if (assembly.Name == "Cache")
                     {
-                        full_version = assembly.Version.Major.ToString() + "." + assembly.Version.Minor.ToString() + "." + assembly.Version.Build.ToString() + ".0";
-                        current_version = full_version;
+                        current_version = assembly.Version.Major.ToString() + "." + assembly.Version.Minor.ToString() + "." + assembly.Version.Build.ToString() + ".0";
                     }
                 }
 

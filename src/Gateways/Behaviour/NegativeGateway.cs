@@ -127,13 +127,13 @@ namespace SIMSExtractorLibAdvance.Gateways.Behaviour
         {
             var behaviours = new Dictionary<String, FrogExtractorLibrary.Data.Behaviours.Negative>();
 
-            BehaviourIncidentSummarys spotlightIncidents = browser.BehaviourIncidentSummarys;
+            BehaviourIncidentSummarys incidentSummarys = browser.BehaviourIncidentSummarys;
             // A single detail object is reused for every incident, so its values are only valid
             // until the next Populate.
             BehaviourIncidentDetail behaviourdetail = new BehaviourIncidentDetail();
             FrogExtractorLibrary.Data.Behaviours.Negative behaviour = new FrogExtractorLibrary.Data.Behaviours.Negative();
 
-            foreach (BehaviourIncidentSummary behaviour_incident in spotlightIncidents.Value)
+            foreach (BehaviourIncidentSummary behaviour_incident in incidentSummarys.Value)
             {
                 try
                 {

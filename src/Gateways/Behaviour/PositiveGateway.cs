@@ -130,9 +130,9 @@ namespace SIMSExtractorLibAdvance.Gateways.Behaviour
             AchievementDetail achievementdetail = new AchievementDetail();
             FrogExtractorLibrary.Data.Behaviours.Positive behaviour = new FrogExtractorLibrary.Data.Behaviours.Positive();
 
-            foreach (AchievementSummary achevement_summary in achievementSummarys.Value)
+            foreach (AchievementSummary achievement_summary in achievementSummarys.Value)
             {
-                achievementdetail.Populate(achevement_summary);
+                achievementdetail.Populate(achievement_summary);
                 foreach (BehaviourStudentLink student_link in achievementdetail.PositiveBehaviour.StudentLinks.Value)
                 {
                     behaviour = new FrogExtractorLibrary.Data.Behaviours.Positive();
